@@ -55,8 +55,12 @@ namespace LorvaVex.SharedLibrary
         /// </summary>
         public enum JobAreas { Continent=1, Brand=2, Level=3, Workarea=4, Function=5 };        
         public enum Languages { English=1 };
-        public enum OwnershipType { Managed=1, Franchised=2 };
+        public enum OwnershipType { Both=0, Managed=1, Franchised=2 };
         public enum PageSection { Instructions=1, Disclaimer=2, HelpPage=3 };
-        public enum TimingUnits { Days=1, Weeks=2, Months=3, Years=4 };
+        /// <summary>
+        /// Immediate, Continuous and Annually are not stored units: their values are the programme
+        /// timing that stands for them (0 "Due Immediately", -1 "As Needed", 365 "12+ Months").
+        /// </summary>
+        public enum TimingUnits { Days=1, Weeks=2, Months=3, Years=4, Immediate=0, Continuous=-1, Annually=365 };
     }
 }

@@ -5,7 +5,6 @@ using LorvaVex.ViewModels.Home;
 using System.Web.Mvc;
 using System.Net;
 using System.Xml.Serialization;
-using LorvaVex.Extensions;
 using LorvaVex.Models;
 using LorvaVex.SharedLibrary;
 using LorvaVex.ViewModels.Admin;

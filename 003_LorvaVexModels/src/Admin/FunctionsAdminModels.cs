@@ -1,6 +1,6 @@
 using LorvaVex.DataLayer;
 using LorvaVex.SharedLibrary;
-using LorvaVex.SharedLibrary.Resources;
+using static LorvaVex.SharedLibrary.Resources;
 using LorvaVex.ViewModels.LearningPlan;
 using System;
 using System.Collections.Generic;
@@ -47,18 +47,18 @@ namespace LorvaVex.Models.Admin
                 // Any JobAreas value other than the three handled here returns an empty list.
                 switch(areaType)
                 {
-                    // The Categories case reads continents, which is the region a function is
+                    // The Continent case reads continents, which is the region a function is
                     // linked to.
-                    case JobAreas.Categories:
+                    case JobAreas.Continent:
                         // ToList loads the matching entities first, and the IDs are then taken in
                         // memory. The result is every linked ID, in the order the database returns
                         // them.
                         result = _db.Continents.Where(x => x.RoleFunctions.Any(y => y.RoleFunctionID == functionId)).ToList().Select(x => x.ContinentID).ToList();
                         break;
-                    case JobAreas.Brands:
+                    case JobAreas.Brand:
                         result = _db.Brands.Where(x => x.RoleFunctions.Any(y => y.RoleFunctionID == functionId)).ToList().Select(x => x.BrandID).ToList();
                         break;
-                    case JobAreas.Levels:
+                    case JobAreas.Level:
                         result = _db.EmployeeLevels.Where(x => x.RoleFunctions.Any(y => y.RoleFunctionID == functionId)).ToList().Select(x => x.EmployeeLevelID).ToList();
                         break;
                 } 

@@ -20,7 +20,7 @@ namespace LorvaVex.Models.Admin
             {
                 // Only the first matching help entry for this language is updated; any other rows
                 // with the same language and page content ID are left unchanged.
-                PageContentsTranslation pageContentTranslation = db.PageContentsTranslations.Where(item => item.LanguageID == languageId && item.PageContentID == (int)Enumerations.PageContentTypeToDisplayOnPage.HelpPageContent).FirstOrDefault();
+                PageContentsTranslation pageContentTranslation = db.PageContentsTranslations.Where(item => item.LanguageID == languageId && item.PageContentID == (int)Resources.PageSection.HelpPage).FirstOrDefault();
                 if (pageContentTranslation == null)
                     return 0;
 

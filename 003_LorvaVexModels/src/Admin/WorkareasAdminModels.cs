@@ -1,5 +1,5 @@
 using LorvaVex.DataLayer;
-using LorvaVex.SharedLibrary.Resources;
+using static LorvaVex.SharedLibrary.Resources;
 using LorvaVex.ViewModels.LearningPlan;
 using System;
 using System.Collections.Generic;

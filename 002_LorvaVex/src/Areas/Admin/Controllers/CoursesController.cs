@@ -1,6 +1,6 @@
 using LorvaVex.Models.Admin;
 using LorvaVex.SharedLibrary;
-using LorvaVex.SharedLibrary.Resources;
+using static LorvaVex.SharedLibrary.Resources;
 using LorvaVex.ViewModels.Admin;
 using System;
 using System.Collections.Generic;
@@ -182,7 +182,7 @@ namespace LorvaVex.Areas.Admin.Controllers
 
             bool vManagedValid = true;
             bool vFranchisedValid = true;
-            if (model.MFTypeID == (int)MFTypes.Managed || model.MFTypeID == (int)MFTypes.Both)
+            if (model.MFTypeID == (int)OwnershipType.Managed || model.MFTypeID == (int)OwnershipType.Both)
             {
                 if (model.ManagedTimingUnitID == (int)TimingUnits.Immediate || model.ManagedTimingUnitID == (int)TimingUnits.Continuous || model.ManagedTimingUnitID == (int)TimingUnits.Annually)
                 {
@@ -192,13 +192,13 @@ namespace LorvaVex.Areas.Admin.Controllers
                 else
                     vManagedValid = (model.ManagedProgramTiming != null) ? true : false;
 
-                if (model.MFTypeID == (int)MFTypes.Managed)
+                if (model.MFTypeID == (int)OwnershipType.Managed)
                 {
                     model.FranchisedProgramTiming = null;
                     model.FranchisedTimingUnitID = null;
                 }
             }
-            if (model.MFTypeID == (int)MFTypes.Franchised || model.MFTypeID == (int)MFTypes.Both)
+            if (model.MFTypeID == (int)OwnershipType.Franchised || model.MFTypeID == (int)OwnershipType.Both)
             {
                 if (model.FranchisedTimingUnitID == (int)TimingUnits.Immediate || model.FranchisedTimingUnitID == (int)TimingUnits.Continuous || model.FranchisedTimingUnitID == (int)TimingUnits.Annually)
                 {
@@ -208,7 +208,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                 else
                     vFranchisedValid = (model.FranchisedProgramTiming != null) ? true : false;
 
-                if (model.MFTypeID == (int)MFTypes.Franchised)
+                if (model.MFTypeID == (int)OwnershipType.Franchised)
                 {
                     model.ManagedProgramTiming = null;
                     model.ManagedTimingUnitID = null;

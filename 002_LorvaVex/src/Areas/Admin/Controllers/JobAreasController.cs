@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web.Mvc;
 
 using LorvaVex.SharedLibrary;
-using LorvaVex.SharedLibrary.Resources;
+using static LorvaVex.SharedLibrary.Resources;
 
 using LorvaVex.Models.Admin;
 using LorvaVex.ViewModels.Admin;
