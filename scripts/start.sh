@@ -26,7 +26,7 @@ for p in "$run"/*.pid; do [ -f "$p" ] && kill "$(cat "$p")" 2>/dev/null || true;
 [ -f "$run/nginx.conf" ] && nginx -c "$run/nginx.conf" -s stop 2>/dev/null || true
 sleep 1
 if ! (exec 3<>/dev/tcp/127.0.0.1/$SMTP_PORT) 2>/dev/null; then
-    nohup python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "/tmp/lorvavex-mail-$SMTP_PORT.log" 2>&1 &
+    nohup /usr/bin/python3 -u -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "/tmp/lorvavex-mail-$SMTP_PORT.log" 2>&1 &
     echo $! > "$run/mail.pid"
 fi
 fcgi=$((PORT + 1000))
