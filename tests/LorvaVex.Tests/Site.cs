@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using Xunit;
+
+// The tests share one site and one database, and one turns the debug user's administrator flag off for a moment.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LorvaVex.Tests
 {
