@@ -4,8 +4,9 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/install.sh
-[ -f scripts/db.sh ] && bash scripts/db.sh
-[ -f scripts/start.sh ] && bash scripts/start.sh
+bash scripts/db.sh
+SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
+PORT=8081 SMTP_PORT=2525 SITE=site-maintenance MAINTENANCE=true SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
 mono "$runner" tests/LorvaVex.Tests/bin/Debug/LorvaVex.Tests.dll -noshadow -xml /tmp/lorvavex-tests.xml
