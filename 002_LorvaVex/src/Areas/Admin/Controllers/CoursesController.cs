@@ -98,7 +98,7 @@ namespace LorvaVex.Areas.Admin.Controllers
 
             //check if any items were selected
             if (model.CourseTitleSearch == null && model.StartCourseID == null && model.EndCourseID == null &&
-                continentId == null && brandId == null && levelId == null && workareaId == null && functionIds.Count == 0)
+                continentId == null && brandId == null && levelId == null && workareaId == null && workareaMgmtId == null && functionIds.Count == 0)
                 return Json(new { error = true, vErrors = "A dropdown item, Course Title or Starting/Ending Course IDs must be selected" });
             else
             {
@@ -264,7 +264,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                                 }
 
                                 if (splitworkareaset[2].ToLower().Contains("management"))
-                                    LevelWorkareaMgmtIDs.Add(Convert.ToInt32(splitworkareaset[0]));
+                                    LevelWorkareaMgmtIDs.Add(Convert.ToInt32(splitworkareaset[1]));
                                 else
                                     LevelWorkareaSaveIDs.Add(new LevelWorkareaViewModel() { LevelID = Convert.ToInt32(splitworkareaset[0]), WorkareaID = Convert.ToInt32(splitworkareaset[1]) });
                             }
