@@ -1,6 +1,7 @@
 #!/bin/sh
 # Starts Debian's PostgreSQL 15 (cluster "main") on 127.0.0.1:$PGPORT, creates role and
-# database lorvavex afresh and loads 005_LorvaVexDataLayer/Database/LorvaVex.sql. Runs as root.
+# database lorvavex and loads 005_LorvaVexDataLayer/Database/LorvaVex.sql. An existing database is
+# kept, unless FRESH_DB=1 asks for it afresh. Runs as root.
 set -eu
 PGPORT="${PGPORT:-5432}"
 export PGPORT
@@ -27,6 +28,9 @@ until su postgres -c "pg_isready -q -h 127.0.0.1 -p $PGPORT"; do
 done
 
 psu() { su postgres -c "PGOPTIONS=-cclient_min_messages=warning psql -q -v ON_ERROR_STOP=1 -p $PGPORT $*"; }
+if [ "${FRESH_DB:-}" != 1 ] && su postgres -c "psql -p $PGPORT -lqt" | cut -d'|' -f1 | grep -qw lorvavex; then
+  echo "PostgreSQL ready: database lorvavex on 127.0.0.1:$PGPORT (kept)"; exit 0
+fi
 psu "-d postgres" <<'SQL'
 SELECT 'CREATE ROLE lorvavex LOGIN' WHERE NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'lorvavex')
 \gexec

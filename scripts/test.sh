@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/install.sh
-bash scripts/db.sh
+FRESH_DB=1 bash scripts/db.sh
 SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
 PORT=8081 SMTP_PORT=2525 SITE=site-maintenance MAINTENANCE=true SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
