@@ -82,6 +82,7 @@ namespace LorvaVex.Tests
             var brand = NewBrand();
             var areas = new WorkareasAdminModels();
             var area = new WorkareaViewModel { WorkareaName = Name("Area"), WorkareaType = "Work Area" };
+            var role = new WorkareaViewModel { WorkareaName = Name("Role"), WorkareaType = "Management Role" };
             var courses = new CoursesAdminModels();
             // Both location types; no link or details (SqlString.Null).
             var course = new AddEditCourseViewModel { ProgramTitle = Name("Course"), MFTypeID = 0,
@@ -90,11 +91,13 @@ namespace LorvaVex.Tests
             {
                 Assert.Equal(1, areas.InsertWorkarea(1, area));
                 area.WorkareaID = Plan.GetWorkareas(1, 1, true).Single(w => w.WorkareaName == area.WorkareaName).WorkareaID;
+                Assert.Equal(1, areas.InsertWorkarea(1, role));
+                role.WorkareaID = Plan.GetWorkareas(1, 1, true).Single(w => w.WorkareaName == role.WorkareaName).WorkareaID;
                 course.ProgramID = courses.InsertCourse(1, course);
                 Assert.True(course.ProgramID > 0);
                 Assert.Equal(0, courses.InsertCourse(1, course));
                 Assert.Equal(1, courses.UpdateCourseMappings(1, course.ProgramID, L(continent.ContinentID), L(brand.BrandID),
-                    L(1), new List<LevelWorkareaViewModel> { new LevelWorkareaViewModel { LevelID = 1, WorkareaID = area.WorkareaID } }, None, None));
+                    L(1), new List<LevelWorkareaViewModel> { new LevelWorkareaViewModel { LevelID = 1, WorkareaID = area.WorkareaID } }, L(role.WorkareaID), None));
 
                 var found = Assert.Single(courses.GetCourses(1, new ManageCoursesViewModel { CourseTitleSearch = course.ProgramTitle }, continent.ContinentID, null, null, null, null, None));
                 Assert.Equal(course.ProgramID, found.ProgramID);
@@ -107,14 +110,19 @@ namespace LorvaVex.Tests
                 Assert.Equal(new[] { continent.ContinentID }, mapping.ContinentIDs);
                 Assert.Equal(new[] { brand.BrandID }, mapping.BrandIDs);
                 Assert.Equal(new[] { 1 }, mapping.LevelIDs);
-                var pair = Assert.Single(mapping.LevelWorkareaList);
-                Assert.Equal("Work Area," + area.WorkareaID + ",1", pair.WorkareaType + "," + pair.WorkareaID + "," + pair.LevelID);
+                Assert.Equal(new[] { "Management Role," + role.WorkareaID + ",0", "Work Area," + area.WorkareaID + ",1" },
+                    mapping.LevelWorkareaList.Select(pair => pair.WorkareaType + "," + pair.WorkareaID + "," + pair.LevelID));
                 Assert.Null(mapping.FunctionIDs);
 
                 Func<int, List<ProgramViewModel>> items = location => Plan.GetProgramItems(1, continent.ContinentID, brand.BrandID, 1,
                     area.WorkareaID, new List<FunctionViewModel>(), null, location);
                 Assert.Equal("Due Immediately", Assert.Single(items(1)).TimingDescription);
                 Assert.Equal("Within first 3 weeks", Assert.Single(items(2)).TimingDescription);
+                // The management role matches at the course's level (1) only, not at level 2.
+                Func<int, List<ProgramViewModel>> asRole = level => Plan.GetProgramItems(1, continent.ContinentID, brand.BrandID, level,
+                    null, new List<FunctionViewModel>(), role.WorkareaID, 1);
+                Assert.Single(asRole(1));
+                Assert.Empty(asRole(2));
                 course.ManagedProgramTiming = -1;
                 course.FranchisedProgramTiming = 365;
                 Assert.Equal(1, courses.UpdateCourse(1, course));
@@ -130,6 +138,7 @@ namespace LorvaVex.Tests
                 foreach (var left in courses.GetCourses(1, new ManageCoursesViewModel { CourseTitleSearch = course.ProgramTitle }, null, null, null, null, null, None))
                     courses.DeleteCourse(1, left.ProgramID);
                 areas.DeleteWorkarea(1, area);
+                areas.DeleteWorkarea(1, role);
                 new ContinentsAdminModels().DeleteContinent(1, continent);
                 new BrandsAdminModels().DeleteBrand(1, brand);
             }
