@@ -77,6 +77,9 @@ namespace LorvaVex.Tests
             Assert.Contains("Maintenance:", home);
             Assert.Contains("Sunday at 22:00", home); // MaintenanceDateTime in 002_LorvaVex/Web.config
             Assert.DoesNotContain("href=\"/LearningPlan/FilterPlan\"", home);
+            // The debug user is an administrator, whom maintenance lets into Administration.
+            Assert.Contains("href=\"/Admin/Home/Index\"", home);
+            Assert.Contains("Manage courses", Body(client.GetAsync("Admin/Home/Index").Result, "/Admin/Home/Index"));
             Assert.Contains("Maintenance:", Body(client.GetAsync("LearningPlan/FilterPlan").Result, "/Home/Index"));
         }
 
