@@ -192,9 +192,8 @@ BEGIN
       AND EXISTS (SELECT 1 FROM dbo."ProgramContinents" x WHERE x."ProgramID" = p."ProgramID" AND x."ContinentID" = cont)
       AND EXISTS (SELECT 1 FROM dbo."ProgramBrands" x WHERE x."ProgramID" = p."ProgramID" AND x."BrandID" = brand)
       AND CASE WHEN wa IS NOT NULL THEN EXISTS (SELECT 1 FROM dbo."ProgramWorkAreas" x WHERE x."ProgramID" = p."ProgramID" AND x."WorkAreaID" = wa AND x."EmployeeLevelID" = lvl)
-               WHEN mr IS NOT NULL THEN EXISTS (SELECT 1 FROM dbo."ProgramManagementRoles" x WHERE x."ProgramID" = p."ProgramID" AND x."ManagementRoleID" = mr)
-                                   AND EXISTS (SELECT 1 FROM dbo."ProgramEmployeeLevels" x WHERE x."ProgramID" = p."ProgramID" AND x."EmployeeLevelID" = lvl)
-               ELSE EXISTS (SELECT 1 FROM dbo."ProgramEmployeeLevels" x WHERE x."ProgramID" = p."ProgramID" AND x."EmployeeLevelID" = lvl) END
+               ELSE EXISTS (SELECT 1 FROM dbo."ProgramEmployeeLevels" x WHERE x."ProgramID" = p."ProgramID" AND x."EmployeeLevelID" = lvl)
+                    AND (mr IS NULL OR EXISTS (SELECT 1 FROM dbo."ProgramManagementRoles" x WHERE x."ProgramID" = p."ProgramID" AND x."ManagementRoleID" = mr)) END
       AND (NOT EXISTS (SELECT 1 FROM dbo."ProgramRoleFunctions" x WHERE x."ProgramID" = p."ProgramID")
            OR EXISTS (SELECT 1 FROM dbo."ProgramRoleFunctions" x WHERE x."ProgramID" = p."ProgramID" AND x."RoleFunctionID" = ANY (fns)))
     ORDER BY (l."ProgramTiming" = -1), (l."ProgramTiming" = 365),
