@@ -7,6 +7,7 @@ bash scripts/install.sh
 FRESH_DB=1 bash scripts/db.sh
 SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
 PORT=8081 SMTP_PORT=2525 SITE=site-maintenance MAINTENANCE=true SKIP_BUILD=1 SKIP_DB=1 bash scripts/start.sh
+rm -f /tmp/lorvavex-tests.xml
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
 mono "$runner" tests/LorvaVex.Tests/bin/Debug/LorvaVex.Tests.dll -noshadow -xml /tmp/lorvavex-tests.xml

@@ -87,60 +87,67 @@ namespace LorvaVex.Models
         public void SendEmail(string sendTo, string subject, string emailBody, string filePathAttachment = "", string logoPath = "")
         {
             // This only catches failures in queuing the work item; errors inside the lambda run on
-            // a pool thread, are not caught here and never reach the caller.
+            // a pool thread, are caught and logged there and never reach the caller.
             try
             {
                 // The method returns at once; the caller learns nothing about success, and the
                 // SMTP send itself is asynchronous as well.
                 ThreadPool.QueueUserWorkItem(task =>
                 {
-                    string emailFrom = WebAppConfig.EmailFrom;
-                    string emailHost = WebAppConfig.EmailHost;
-                    string emailHostUser = WebAppConfig.EmailHostUser;
-                    string emailHostPass = WebAppConfig.EmailHostPassword;
-                    // Throws on the pool thread if the port or SSL settings are not numeric or
-                    // boolean text.
-                    int emailHostPort = Convert.ToInt32(WebAppConfig.EmailHostPort);
-                    bool emailUseSSL = Convert.ToBoolean(WebAppConfig.EmailUseSSL);
-
-                    var mail = new MailMessage();
-                    mail.From = new MailAddress(emailFrom);
-                    mail.To.Add(sendTo);
-                    mail.Subject = subject;
-                    mail.Body = emailBody;
-                    mail.IsBodyHtml = true;
-
-                    if (filePathAttachment != "")
+                    try
                     {
-                        // The stream stays open past this method; the completion callback disposes
-                        // the message and reads this file's name back from the stream.
-                        FileStream fs = new FileStream(filePathAttachment, FileMode.Open);
-                        mail.Attachments.Add(new Attachment(fs, Path.GetFileName(filePathAttachment), "application/pdf"));
+                        string emailFrom = WebAppConfig.EmailFrom;
+                        string emailHost = WebAppConfig.EmailHost;
+                        string emailHostUser = WebAppConfig.EmailHostUser;
+                        string emailHostPass = WebAppConfig.EmailHostPassword;
+                        // Throws on the pool thread, and is logged, if the port or SSL settings are
+                        // not numeric or boolean text.
+                        int emailHostPort = Convert.ToInt32(WebAppConfig.EmailHostPort);
+                        bool emailUseSSL = Convert.ToBoolean(WebAppConfig.EmailUseSSL);
+
+                        var mail = new MailMessage();
+                        mail.From = new MailAddress(emailFrom);
+                        mail.To.Add(sendTo);
+                        mail.Subject = subject;
+                        mail.Body = emailBody;
+                        mail.IsBodyHtml = true;
+
+                        if (filePathAttachment != "")
+                        {
+                            // The stream stays open past this method; the completion callback disposes
+                            // the message and reads this file's name back from the stream.
+                            FileStream fs = new FileStream(filePathAttachment, FileMode.Open);
+                            mail.Attachments.Add(new Attachment(fs, Path.GetFileName(filePathAttachment), "application/pdf"));
+                        }
+
+                        // The logo is sent as a linked resource, so the body HTML must reference it as
+                        // cid:MILDLogo. The HTML is also added as an alternate view, which is then the
+                        // part that carries the logo.
+                        if (logoPath != "")
+                        {
+                            AlternateView htmlView = AlternateView.CreateAlternateViewFromString(emailBody, Encoding.UTF8, "text/html");
+                            LinkedResource logo = new LinkedResource(logoPath, "image/jpeg");
+                            logo.ContentId = "MILDLogo";
+                            htmlView.LinkedResources.Add(logo);
+                            mail.AlternateViews.Add(htmlView);
+                        }
+
+                        var smtpClient = new SmtpClient(emailHost)
+                        {
+                            Port = emailHostPort,
+                            Credentials = new System.Net.NetworkCredential(emailHostUser, emailHostPass)
+                        };
+                        smtpClient.SendCompleted += SendEmailCompletedCallback;
+                        smtpClient.EnableSsl = emailUseSSL;
+
+                        // The message is passed as user state so the callback can dispose it and find
+                        // the attachment to delete.
+                        smtpClient.SendAsync(mail, mail);
                     }
-
-                    // The logo is sent as a linked resource, so the body HTML must reference it as
-                    // cid:MILDLogo. The HTML is also added as an alternate view, which is then the
-                    // part that carries the logo.
-                    if (logoPath != "")
+                    catch (Exception ex)
                     {
-                        AlternateView htmlView = AlternateView.CreateAlternateViewFromString(emailBody, Encoding.UTF8, "text/html");
-                        LinkedResource logo = new LinkedResource(logoPath, "image/jpeg");
-                        logo.ContentId = "MILDLogo";
-                        htmlView.LinkedResources.Add(logo);
-                        mail.AlternateViews.Add(htmlView);
+                        DiagLog.Write("ExportModels.SendEmail: " + ex.Message);
                     }
-
-                    var smtpClient = new SmtpClient(emailHost)
-                    {
-                        Port = emailHostPort,
-                        Credentials = new System.Net.NetworkCredential(emailHostUser, emailHostPass)
-                    };
-                    smtpClient.SendCompleted += SendEmailCompletedCallback;
-                    smtpClient.EnableSsl = emailUseSSL;
-
-                    // The message is passed as user state so the callback can dispose it and find
-                    // the attachment to delete.
-                    smtpClient.SendAsync(mail, mail);
                 });
             }
             catch (Exception ex)
@@ -150,8 +157,8 @@ namespace LorvaVex.Models
         }
 
         /// <summary>
-        /// Runs when the SMTP send ends; it releases the message and removes the attachment file
-        /// only after a send with no error.
+        /// Runs when the SMTP send ends; it releases the message and the SMTP client, and removes
+        /// the attachment file only after a send with no error.
         /// </summary>
         private void SendEmailCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
@@ -166,6 +173,7 @@ namespace LorvaVex.Models
                 {
                     message.Dispose();
                 }
+                ((SmtpClient)sender).Dispose();
 
                 if (e.Cancelled)
                 {

@@ -38,6 +38,19 @@ namespace LorvaVex.SharedLibrary
             get { return ConfigurationManager.AppSettings["DebugUser"].ToString(); }
         }
 
+        /// <summary>
+        /// The service account the SSO web service is called with; each site's Web.config holds its own.
+        /// </summary>
+        public static string SSOServiceUser
+        {
+            get { return ConfigurationManager.AppSettings["SSOServiceUser"].ToString(); }
+        }
+
+        public static string SSOServicePassword
+        {
+            get { return ConfigurationManager.AppSettings["SSOServicePassword"].ToString(); }
+        }
+
         public static string EmailHost
         {
             get { return ConfigurationManager.AppSettings["EmailHost"].ToString(); }

@@ -71,6 +71,11 @@ namespace LorvaVex.Tests
                 reply = admin.PostString("Admin/General/UpdateHelpPage",
                     new Dictionary<string, string> { { "HelpText", "&lt;p&gt;x&lt;/p&gt;&lt;SCRIPT&gt;alert(1)&lt;/script&gt;" } }, "Admin/General/EditHelpPage");
                 Assert.Contains("Specific special characters are not allowed", reply);
+                // Other markup that runs script is removed before the text is stored.
+                reply = admin.PostString("Admin/General/UpdateHelpPage",
+                    new Dictionary<string, string> { { "HelpText", "&lt;p&gt;" + marker + "&lt;img src=x onerror=alert(1)&gt;&lt;/p&gt;" } }, "Admin/General/EditHelpPage");
+                Assert.Contains("The content was saved successfully", reply);
+                Assert.Contains("<p>" + marker + "<img src=\"x\"></p>", admin.GetString("Home/Help"));
                 reply = admin.PostString("Admin/General/UpdateHelpPage",
                     new Dictionary<string, string> { { "HelpText", "" } }, "Admin/General/EditHelpPage");
                 Assert.Contains("The Help Page content is required", reply);
@@ -93,21 +98,27 @@ namespace LorvaVex.Tests
             {
                 var id = users.GetUser(eid).UserID;
                 var admin = Site.Client();
+                const string Page = "Admin/General/ManageAdmins";
                 foreach (var flag in new[] { "true", "false" })
                 {
                     var reply = admin.PostString("Admin/General/SaveAdminUserChanges", new Dictionary<string, string>
-                        { { "UserID", id.ToString() }, { "EID", eid }, { "IsAdmin", flag }, { "ManagedFranchised", "2" } });
+                        { { "UserID", id.ToString() }, { "EID", eid }, { "IsAdmin", flag }, { "ManagedFranchised", "2" } }, Page);
                     Assert.Contains("The user was updated successfully", reply);
                     var json = admin.GetString("Admin/General/GetUsers");
                     Assert.Contains("\"EID\":\"" + eid + "\",\"IsAdmin\":" + flag, json);
                 }
 
+                // A post without the page's anti-forgery token changes nothing.
+                admin.Post("Admin/General/SaveAdminUserChanges", new Dictionary<string, string>
+                    { { "UserID", id.ToString() }, { "EID", eid }, { "IsAdmin", "true" }, { "ManagedFranchised", "2" } });
+                Assert.False(users.GetUser(eid).IsAdmin);
+
                 // An unknown user is an error; a user that does not bind comes back in the edit form.
                 var unknown = admin.PostString("Admin/General/SaveAdminUserChanges",
-                    new Dictionary<string, string> { { "UserID", "-1" }, { "IsAdmin", "true" } });
+                    new Dictionary<string, string> { { "UserID", "-1" }, { "IsAdmin", "true" } }, Page);
                 Assert.Contains("There was a problem updating the user", unknown);
                 var invalid = admin.PostString("Admin/General/SaveAdminUserChanges",
-                    new Dictionary<string, string> { { "UserID", "abc" }, { "EID", eid }, { "IsAdmin", "true" } });
+                    new Dictionary<string, string> { { "UserID", "abc" }, { "EID", eid }, { "IsAdmin", "true" } }, Page);
                 Assert.Contains("class=\"admin-user-form\"", invalid);
                 Assert.Contains("is not valid for UserID", invalid);
                 Assert.False(users.GetUser(eid).IsAdmin);
@@ -125,6 +136,8 @@ namespace LorvaVex.Tests
         [Fact]
         public void TestEmailReachesReceiverAndInvalidAddressIsRefused()
         {
+            // A message that cannot be built is dropped on its pool thread without ending the process.
+            new ExportModels().SendEmail("", "Renmevik Test Email", "<p>x</p>");
             var admin = Site.Client();
             var address = "t5-" + Unique() + "@example.com";
             var reply = admin.PostString("Admin/General/SendTestEmail",

@@ -128,13 +128,13 @@ namespace LorvaVex.Controllers
             if (WebAppConfig.SiteLocale == "dev")
             {
                 objRenmevikSSO.Url = "https://extranetdevsso.example/sso/Auth/User.asmx";
-                objRenmevikSSO.Credentials = new NetworkCredential("DEV_SSO_SERVICE_USER", "DEV_SSO_SERVICE_PASSWORD");
+                objRenmevikSSO.Credentials = new NetworkCredential(WebAppConfig.SSOServiceUser, WebAppConfig.SSOServicePassword);
                 clientId = 62; // Dev appName is eLearningBridge
             }
             else
             {
                 objRenmevikSSO.Url = "https://extranetsso.example/sso/Auth/User.asmx";
-                objRenmevikSSO.Credentials = new NetworkCredential("PROD_SSO_SERVICE_USER", "PROD_SSO_SERVICE_PASSWORD");
+                objRenmevikSSO.Credentials = new NetworkCredential(WebAppConfig.SSOServiceUser, WebAppConfig.SSOServicePassword);
                 clientId = 1044; // Prod appName is Hrlearningplan
             }
                 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using Ganss.Xss;
 
 namespace LorvaVex.Areas.Admin.Controllers
 {
@@ -71,6 +72,9 @@ namespace LorvaVex.Areas.Admin.Controllers
                 {
                     ModelState.AddModelError("error", "Specific special characters are not allowed");
                 }
+
+                //Markup that can run script (event handler attributes, javascript: links) is removed before the text is stored
+                model.HelpText = new HtmlSanitizer().Sanitize(model.HelpText);
             }
 
             if (!ModelState.IsValid)
@@ -157,6 +161,7 @@ namespace LorvaVex.Areas.Admin.Controllers
         /// <param name="model">The view model for a user</param>
         /// <returns>Boolean, true if success, false if error, plus a message</returns>
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult SaveAdminUserChanges(UserViewModel model)
         {
             if (!ModelState.IsValid)
@@ -244,7 +249,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                 return Json(new
                 {
                     result = false,
-                    success = "There was a problem submitting the test email"
+                    error = "There was a problem submitting the test email"
                 });
             }
 
