@@ -166,8 +166,8 @@ namespace LorvaVex.Tests
             string name = "JA Dup " + Tag();
             try
             {
-                Assert.Contains("added successfully", Save(c, "Continent", "add", 0, name));
-                Assert.Contains("There was a problem adding the Continent.", Save(c, "Continent", "add", 0, name.ToUpperInvariant()));
+                Assert.Contains("\"success\":true,\"message\":\"The Continent was added successfully.\"", Save(c, "Continent", "add", 0, name));
+                Assert.Contains("\"success\":false,\"error\":\"There was a problem adding the Continent.\"", Save(c, "Continent", "add", 0, name.ToUpperInvariant()));
                 Assert.Single(Regex.Matches(c.GetString(Admin + "GetContinents"), Regex.Escape(name), RegexOptions.IgnoreCase).Cast<Match>());
             }
             finally

@@ -30,8 +30,8 @@ namespace LorvaVex.Areas.Admin.Controllers
 
         private JsonResult ResultMessage(int result, string[] actionText, string jobArea)
         {
-            if (result == 0) return Json(new { success = true, message = string.Format(TextAndLabels.AdminJobAreasUpdateError, actionText[0], jobArea) });
-            else return Json(new { success = true, error = string.Format(TextAndLabels.AdminJobAreasUpdateSuccess, jobArea, actionText[1]) });
+            if (result == 0) return Json(new { success = false, error = string.Format(TextAndLabels.AdminJobAreasUpdateError, actionText[0], jobArea) });
+            else return Json(new { success = true, message = string.Format(TextAndLabels.AdminJobAreasUpdateSuccess, jobArea, actionText[1]) });
         }
 
         #endregion
