@@ -305,8 +305,9 @@ namespace LorvaVex.Models
 
         public UserSelectionsViewModel GetBuildPlanCourses(int languageId, UserSelectionsViewModel model)
         {            
-            // Continent, Brand, Level, Workarea and Ownership must all be set, normally by
-            // SaveLearningPlanSelections, or these reads throw NullReferenceException.
+            // Continent, Brand, Level and Workarea must all be set, normally by
+            // SaveLearningPlanSelections, or these reads throw NullReferenceException. With no
+            // ownership chosen the default ownership id 2 is stored and used.
             int continentId = model.Continent.ContinentID;
             int brandId = model.Brand.BrandID;
             int levelId = model.Level.LevelID;
@@ -320,6 +321,7 @@ namespace LorvaVex.Models
                 operationRoleId = workareaId;
                 workareaId = null;
             }
+            if (model.Ownership == null) model.Ownership = new OwnershipViewModel() { OwnershipID = 2 };
             int locationType = model.Ownership.OwnershipID;
 
             model.ProgramList = GetProgramItems(languageId, continentId, brandId, levelId, workareaId, model.FunctionList, operationRoleId, locationType);

@@ -98,7 +98,7 @@ namespace LorvaVex.Tests
         {
             var selections = new UserSelectionsViewModel
             {
-                Ownership = new OwnershipViewModel { OwnershipID = ownership }, Continent = new ContinentViewModel { ContinentID = cat.Continent },
+                Ownership = ownership == 0 ? null : new OwnershipViewModel { OwnershipID = ownership }, Continent = new ContinentViewModel { ContinentID = cat.Continent },
                 Brand = new BrandViewModel { BrandID = cat.Brand }, Level = new LevelViewModel { LevelID = level },
                 Workarea = new WorkareaViewModel { WorkareaID = workarea, WorkareaType = type },
                 FunctionList = withFunction ? new List<FunctionViewModel> { new FunctionViewModel { FunctionID = cat.Function } } : new List<FunctionViewModel>()
@@ -129,6 +129,8 @@ namespace LorvaVex.Tests
             // Managed users at level 2 in the work area, franchised users in the role; a course with functions needs one of them picked.
             Assert.Equal("Within first 3 weeks", Plan(1, 2, cat.WorkArea, "Work Area").Single(p => p.ProgramID == id).TimingDescription);
             Assert.Equal("Due Immediately", Plan(2, 3, cat.Role, "Management Role").Single(p => p.ProgramID == id).TimingDescription);
+            // With no property type chosen the plan is the franchised one.
+            Assert.Equal("Due Immediately", Plan(0, 3, cat.Role, "Management Role").Single(p => p.ProgramID == id).TimingDescription);
             Assert.DoesNotContain(Plan(1, 2, cat.WorkArea, "Work Area", false), p => p.ProgramID == id);
         }
 
@@ -141,6 +143,10 @@ namespace LorvaVex.Tests
             var edit = Course("edit", "Crs Renamed " + cat.Tag, id);
             edit["MFTypeID"] = "2"; edit["FranchisedTimingUnitID"] = "-1"; edit["WorkareaList"] = "3,3|" + cat.Role + "|Management Role"; edit.Remove("FunctionList");
             Assert.Contains("The Course was updated successfully.", Save(edit));
+            // A course update that fails (a timing unit that does not exist) is reported and leaves the mappings.
+            var failed = Course("edit", "Crs Failed " + cat.Tag, id);
+            failed["MFTypeID"] = "1"; failed["ManagedTimingUnitID"] = "99";
+            Assert.Contains("There was a problem updating the Course.", Save(failed));
             var found = Assert.Single(Find(new Dictionary<string, string> { ["CourseTitleSearch"] = "Crs Renamed " + cat.Tag }));
             Assert.Equal(id + "|Franchised|As Needed", found.Element("ProgramID").Value + "|" + found.Element("LocationType").Value + "|" + found.Element("TimingUnit").Value);
             var map = Mapping(id);
@@ -149,6 +155,7 @@ namespace LorvaVex.Tests
             Assert.Equal("As Needed", Plan(2, 3, cat.Role, "Management Role", false).Single(p => p.ProgramID == id).TimingDescription);
 
             var byId = new Dictionary<string, string> { ["StartCourseID"] = id.ToString(), ["EndCourseID"] = id.ToString() };
+            Assert.Contains(Find(new Dictionary<string, string> { ["StartCourseID"] = id.ToString() }), c => (int)c.Element("ProgramID") == id);
             var state = new Dictionary<string, string> { ["ProgramID"] = id.ToString(), ["action"] = "archive", ["Archived"] = "true" };
             Assert.Contains("The Course was archived successfully.", Save(state));
             Assert.Equal("true", Find(byId).Single().Element("Archived").Value);
@@ -180,6 +187,14 @@ namespace LorvaVex.Tests
             Assert.Contains("Missing Level/Work Area selection", Save(form));
 
             Assert.Contains("must be selected", client.PostString("Admin/Courses/GetCourses", new Dictionary<string, string> { ["workareaItems"] = "0|" }, Page));
+
+            // Functions for categories: the course's continent, brand and level 2 find its function; no level finds none.
+            var categories = new Dictionary<string, string> { ["continentIDs"] = cat.Continent.ToString(), ["brandIDs"] = cat.Brand.ToString(), ["levelIDs"] = "2" };
+            Assert.Equal(cat.Function.ToString(), Ids(Json(client.PostString("Admin/Courses/GetFunctionsByCategory", categories)).Element("result")));
+            categories.Remove("levelIDs");
+            var none = Json(client.PostString("Admin/Courses/GetFunctionsByCategory", categories));
+            Assert.Equal("true", (string)none.Element("success"));
+            Assert.Empty(none.Element("result").Elements());
             Assert.Empty(Find(new Dictionary<string, string> { ["CourseTitleSearch"] = title }));
         }
     }

@@ -38,9 +38,9 @@ namespace LorvaVex.ViewModels.Admin
         //This is my cross field custom validation method for this view model
         IEnumerable<ValidationResult> IValidatableObject.Validate(ValidationContext validationContext)
         {
-            // Convert.ToInt32 turns null into 0, so an end ID with no start passes and a start
-            // with no end fails; for example start 50 and no end gives 0 < 50.
-            if (Convert.ToInt32(EndCourseID) < Convert.ToInt32(StartCourseID))
+            // Convert.ToInt32 turns null into 0, so an end ID with no start passes; a start with no
+            // end is not compared.
+            if (EndCourseID != null && Convert.ToInt32(EndCourseID) < Convert.ToInt32(StartCourseID))
             {
                 // Equal IDs pass, so the message's "larger" means not smaller.
                 yield return new ValidationResult("Ending Course ID value must be larger than Starting Course ID");

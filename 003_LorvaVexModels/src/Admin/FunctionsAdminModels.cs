@@ -71,6 +71,8 @@ namespace LorvaVex.Models.Admin
             using (var _db = new RenmevikLPTEntities())
             {
                 var result = new List<int>();
+                // A function needs a continent, a brand and a level, so an empty list matches none.
+                if (new[] { continentIDs, brandIDs, levelIDs }.Any(ids => ids == null || ids.Count == 0)) return result;
                 var continentList = string.Join(",", continentIDs);
                 var brandList = string.Join(",", brandIDs);
                 var levelList = string.Join(",", levelIDs);

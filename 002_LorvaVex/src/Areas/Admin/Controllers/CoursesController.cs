@@ -300,7 +300,8 @@ namespace LorvaVex.Areas.Admin.Controllers
                     case "edit":
                         ActionVerb = ActionText.Updated;
                         rtnVal = new CoursesAdminModels().UpdateCourse(_languageId, model);
-                        rtnVal = new CoursesAdminModels().UpdateCourseMappings(_languageId, model.ProgramID, Continents, Brands, WorkareaIDs, LevelWorkareaSaveIDs, LevelWorkareaMgmtIDs, Functions);
+                        if (rtnVal != 0)
+                            rtnVal = new CoursesAdminModels().UpdateCourseMappings(_languageId, model.ProgramID, Continents, Brands, WorkareaIDs, LevelWorkareaSaveIDs, LevelWorkareaMgmtIDs, Functions);
                         break;
                     case "delete":
                         ActionVerb = ActionText.Deleted;
