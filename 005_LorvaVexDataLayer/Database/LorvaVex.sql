@@ -53,7 +53,7 @@ JOIN dbo."RoleFunctionContinents" c ON c."RoleFunctionID" = f."RoleFunctionID"
 JOIN dbo."RoleFunctionBrands" b ON b."RoleFunctionID" = f."RoleFunctionID"
 JOIN dbo."RoleFunctionEmployeeLevels" l ON l."RoleFunctionID" = f."RoleFunctionID";
 
--- _ContinentUsed, _BrandUsed, _LevelUsed, _FunctionUsed: true while other rows refer to the item; _Date: a report date from 'MM-dd-yyyy' text.
+-- _ContinentUsed, _BrandUsed, _LevelUsed, _FunctionUsed: true while other rows refer to the item.
 CREATE FUNCTION dbo."_ContinentUsed"(id integer) RETURNS boolean LANGUAGE sql STABLE AS $$
 SELECT EXISTS (SELECT 1 FROM dbo."RoleFunctionContinents" WHERE "ContinentID" = id) OR EXISTS (SELECT 1 FROM dbo."ProgramContinents" WHERE "ContinentID" = id)
     OR EXISTS (SELECT 1 FROM dbo."UserLogs" WHERE "ContinentID" = id) $$;
@@ -65,8 +65,6 @@ SELECT EXISTS (SELECT 1 FROM dbo."RoleFunctionEmployeeLevels" WHERE "EmployeeLev
     OR EXISTS (SELECT 1 FROM dbo."ProgramWorkAreas" WHERE "EmployeeLevelID" = id) OR EXISTS (SELECT 1 FROM dbo."UserLogs" WHERE "EmployeeLevelID" = id) $$;
 CREATE FUNCTION dbo."_FunctionUsed"(id integer) RETURNS boolean LANGUAGE sql STABLE AS $$
 SELECT EXISTS (SELECT 1 FROM dbo."ProgramRoleFunctions" WHERE "RoleFunctionID" = id) OR EXISTS (SELECT 1 FROM dbo."UserLogRoleFunctions" WHERE "RoleFunctionID" = id) $$;
-CREATE FUNCTION dbo."_Date"(s text) RETURNS date LANGUAGE sql IMMUTABLE AS $$
-SELECT CASE WHEN s ~ '^\d{1,2}-\d{1,2}-\d{4}' THEN to_date(s, 'MM-DD-YYYY') ELSE s::date END $$;
 
 -- GetBrands: BrandID, Brand, HasDependencies, IsBrandArchived (all brands, by name).
 CREATE FUNCTION dbo."GetBrands"() RETURNS TABLE ("BrandID" integer, "Brand" text, "HasDependencies" boolean, "IsBrandArchived" boolean) LANGUAGE plpgsql AS $$
@@ -352,7 +350,7 @@ BEGIN
 END $$;
 
 -- _UserLogReport: one row per user log entry matching the report filters (shared by GetUserProgramCounts and GetUserProgramList).
-CREATE FUNCTION dbo."_UserLogReport"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate text, enddate text)
+CREATE FUNCTION dbo."_UserLogReport"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate timestamp, enddate timestamp)
 RETURNS TABLE (logid integer, "EID" text, "LocationType" text, "Continent" text, "Brand" text, "EmployeeLevel" text, "Workarea" text, "ManagementRole" text, "RoleFunctions" text, "UserLogDate" timestamp)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -372,11 +370,11 @@ BEGIN
       AND (conts IS NULL OR g."ContinentID" = ANY (conts)) AND (brands IS NULL OR g."BrandID" = ANY (brands)) AND (lvls IS NULL OR g."EmployeeLevelID" = ANY (lvls))
       AND ((was IS NULL AND mrs IS NULL) OR g."WorkAreaID" = ANY (was) OR g."ManagementRoleID" = ANY (mrs))
       AND (fns IS NULL OR EXISTS (SELECT 1 FROM dbo."UserLogRoleFunctions" x WHERE x."UserLogID" = g."UserLogID" AND x."RoleFunctionID" = ANY (fns)))
-      AND (startdate IS NULL OR g."UserLogDate"::date >= dbo."_Date"(startdate)) AND (enddate IS NULL OR g."UserLogDate"::date <= dbo."_Date"(enddate));
+      AND (startdate IS NULL OR g."UserLogDate"::date >= startdate::date) AND (enddate IS NULL OR g."UserLogDate"::date <= enddate::date);
 END $$;
 
 -- GetUserProgramCounts: EID, LocationType, Continent, Brand, EmployeeLevel, Workarea, ManagementRole, RoleFunctions, UserLogDate, NumberOfPrograms (one row per user log entry).
-CREATE FUNCTION dbo."GetUserProgramCounts"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate text, enddate text)
+CREATE FUNCTION dbo."GetUserProgramCounts"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate timestamp, enddate timestamp)
 RETURNS TABLE ("EID" text, "LocationType" text, "Continent" text, "Brand" text, "EmployeeLevel" text, "Workarea" text, "ManagementRole" text, "RoleFunctions" text, "UserLogDate" timestamp, "NumberOfPrograms" integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column
@@ -387,7 +385,7 @@ BEGIN
 END $$;
 
 -- GetUserProgramList: EID, LocationType, Continent, Brand, EmployeeLevel, Workarea, ManagementRole, RoleFunctions, UserLogDate, ProgramTitle (one row per course shown in a user log entry).
-CREATE FUNCTION dbo."GetUserProgramList"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate text, enddate text)
+CREATE FUNCTION dbo."GetUserProgramList"(loc integer, lang integer, users integer[], conts integer[], brands integer[], lvls integer[], was integer[], mrs integer[], fns integer[], startdate timestamp, enddate timestamp)
 RETURNS TABLE ("EID" text, "LocationType" text, "Continent" text, "Brand" text, "EmployeeLevel" text, "Workarea" text, "ManagementRole" text, "RoleFunctions" text, "UserLogDate" timestamp, "ProgramTitle" text)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_column

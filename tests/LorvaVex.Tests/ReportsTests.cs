@@ -151,6 +151,19 @@ namespace LorvaVex.Tests
                 Assert.Equal(plans.Course, row.ProgramTitle);
             // Dates are compared by day: yesterday's range holds none of today's plans.
             Assert.Equal(0, Report(plans.Admin, "CourseList", With(Today(-1), "UserList", plans.UserID.ToString())).data.Length);
+            // The dates reach the database as dates, whatever calendar the thread's culture uses.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+                var user = new List<int> { plans.UserID };
+                var none = new List<int>();
+                Assert.Equal(2, new ReportsAdminModels().GetCourseCountReport(1, new CourseCountReportViewModel { StartDate = DateTime.Today, EndDate = DateTime.Today },
+                    user, none, none, none, none, none, none).Count);
+                Assert.Equal(2, new ReportsAdminModels().GetCourseListReport(1, new CourseListReportViewModel { StartDate = DateTime.Today, EndDate = DateTime.Today },
+                    user, none, none, none, none, none, none).Count);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
             var noUser = Report(plans.Admin, "CourseCount", Today());
             Assert.True(noUser.hasErrors);
             Assert.Equal("One or more users must be selected", noUser.message);

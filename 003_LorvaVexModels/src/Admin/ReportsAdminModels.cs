@@ -199,8 +199,8 @@ namespace LorvaVex.Models.Admin
                     new SqlParameter("@LocationTypeID_in", model.MFTypeID.HasValue ? (SqlInt32)model.MFTypeID.Value : SqlInt32.Null),
                     new SqlParameter("@LanguageID_in", languageID),
                     userSQLParam, continentSQLParam, brandSQLParam, levelSQLParam, workareaSQLParam, mgtRoleSQLParam, functionSQLParam,
-                    new SqlParameter("@UserLogStartDate_in", model.StartDate.ToString("MM-dd-yyyy")),
-                    new SqlParameter("@UserLogEndDate_in", model.EndDate.ToString("MM-dd-yyyy")));
+                    new SqlParameter("@UserLogStartDate_in", model.StartDate),
+                    new SqlParameter("@UserLogEndDate_in", model.EndDate));
 
                 // SqlQuery is lazy, so the procedure only runs here in ToList, while the context
                 // is still open. Enumerating after the using block would fail because the context
@@ -296,8 +296,8 @@ namespace LorvaVex.Models.Admin
                     new SqlParameter("@LocationTypeID_in", model.MFTypeID.HasValue ? (SqlInt32)model.MFTypeID.Value : SqlInt32.Null),
                     new SqlParameter("@LanguageID_in", languageID),
                     userSQLParam, continentSQLParam, brandSQLParam, levelSQLParam, workareaSQLParam, mgtRoleSQLParam, functionSQLParam,
-                    new SqlParameter("@UserLogStartDate_in", model.StartDate.ToString("MM-dd-yyyy")),
-                    new SqlParameter("@UserLogEndDate_in", model.EndDate.ToString("MM-dd-yyyy")));
+                    new SqlParameter("@UserLogStartDate_in", model.StartDate),
+                    new SqlParameter("@UserLogEndDate_in", model.EndDate));
 
                 if (stats != null) { result = stats.ToList(); }
                 return result;
