@@ -87,8 +87,8 @@ namespace LorvaVex.SharedLibrary
         ***************************************************************************/
         public static string GetLog()
         {
-            // Uses a different lock from Write, so a read can overlap a write in progress.
-            lock (GetLog_LockObject)
+            // Uses the same lock as Write, so a read never overlaps a write in progress.
+            lock (Write_LockObject)
             {
                 if (File.Exists(LogFilePath + "/" + LogFileName))
                 {
