@@ -1,13 +1,13 @@
 #!/bin/sh
 # Starts Debian's PostgreSQL 15 (cluster "main") on 127.0.0.1:$PGPORT, creates role and
-# database lorvavex and loads 005_LorvaVexDataLayer/Database/LorvaVex.sql. An existing database is
+# database lorvavex and loads LorvaVex.DataLayer/Database/LorvaVex.sql. An existing database is
 # kept, unless FRESH_DB=1 asks for it afresh. Runs as root.
 set -eu
 PGPORT="${PGPORT:-5432}"
 export PGPORT
 VER=15
 CLUSTER=main
-SQL="$(cd "$(dirname "$0")/.." && pwd)/005_LorvaVexDataLayer/Database/LorvaVex.sql"
+SQL="$(cd "$(dirname "$0")/.." && pwd)/LorvaVex.DataLayer/Database/LorvaVex.sql"
 
 if ! command -v pg_ctlcluster >/dev/null 2>&1 || [ ! -x /usr/lib/postgresql/$VER/bin/postgres ]; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null

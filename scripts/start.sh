@@ -11,14 +11,14 @@ SITE=$(realpath -m "${SITE:-site}")
 
 # Lay out the site: bin, views, Global.asax, Web.config, images.
 rm -rf "$SITE" && mkdir -p "$SITE/bin" "$SITE/App_Data" "$SITE/Areas/Admin"
-cp 002_LorvaVex/bin/Debug/*.dll "$SITE/bin/"
-cp -r 002_LorvaVex/Views 002_LorvaVex/images 002_LorvaVex/Global.asax "$SITE/"
-[ -d 002_LorvaVex/Scripts ] && cp -r 002_LorvaVex/Scripts "$SITE/"
-cp -r 002_LorvaVex/Areas/Admin/Views "$SITE/Areas/Admin/"
+cp LorvaVex/bin/Debug/*.dll "$SITE/bin/"
+cp -r LorvaVex/Views LorvaVex/images LorvaVex/Global.asax "$SITE/"
+[ -d LorvaVex/Scripts ] && cp -r LorvaVex/Scripts "$SITE/"
+cp -r LorvaVex/Areas/Admin/Views "$SITE/Areas/Admin/"
 sed -e "s|key=\"EmailHostPort\" value=\"[^\"]*\"|key=\"EmailHostPort\" value=\"$SMTP_PORT\"|" \
     -e "s|key=\"DebugUser\" value=\"[^\"]*\"|key=\"DebugUser\" value=\"${DEBUG_USER:-true}\"|" \
     -e "s|key=\"Maintenance\" value=\"[^\"]*\"|key=\"Maintenance\" value=\"${MAINTENANCE:-false}\"|" \
-    -e "s|Port=5432|Port=$PGPORT|g" 002_LorvaVex/Web.config > "$SITE/Web.config"
+    -e "s|Port=5432|Port=$PGPORT|g" LorvaVex/Web.config > "$SITE/Web.config"
 
 # Stop an earlier run on the same port, then start the mail receiver, the FastCGI server and nginx.
 run="/tmp/lorvavex-$PORT" && mkdir -p "$run"

@@ -75,7 +75,7 @@ namespace LorvaVex.Tests
             var client = Site.Client(signIn: false, url: MaintenanceUrl);
             var home = client.GetString("Home/Index");
             Assert.Contains("Maintenance:", home);
-            Assert.Contains("Sunday at 22:00", home); // MaintenanceDateTime in 002_LorvaVex/Web.config
+            Assert.Contains("Sunday at 22:00", home); // MaintenanceDateTime in LorvaVex/Web.config
             Assert.DoesNotContain("href=\"/LearningPlan/FilterPlan\"", home);
             // The debug user is an administrator, whom maintenance lets into Administration.
             Assert.Contains("href=\"/Admin/Home/Index\"", home);
