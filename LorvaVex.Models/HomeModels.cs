@@ -1,4 +1,5 @@
 using LorvaVex.DataLayer;
+using LorvaVex.SharedLibrary;
 using LorvaVex.ViewModels.Admin;
 using LorvaVex.ViewModels.Home;
 using LorvaVex.ViewModels.LearningPlan;
@@ -53,7 +54,7 @@ namespace LorvaVex.Models
             {
                 HelpViewModel model = new HelpViewModel();
                 var item = db.PageContentsTranslations
-                    .Where(i => i.LanguageID == languageId && i.PageContentID == 3)
+                    .Where(i => i.LanguageID == languageId && i.PageContentID == (int)Resources.PageSection.HelpPage)
                     .FirstOrDefault();
 
                 if (item != null)

@@ -1,4 +1,5 @@
 using LorvaVex.DataLayer;
+using LorvaVex.SharedLibrary;
 using LorvaVex.ViewModels.LearningPlan;
 using System;
 using System.Collections.Generic;
@@ -203,7 +204,7 @@ namespace LorvaVex.Models
             UserSelectionsViewModel model = new UserSelectionsViewModel();
             // operationsRoleId starts at 2, so the ownership id stays 2 when none was chosen, but
             // model.Ownership stays null in that case.
-            int continentId = 0, brandId = 0, levelId = 0, workareaId = 0, operationsRoleId = 2;
+            int continentId = 0, brandId = 0, levelId = 0, workareaId = 0, operationsRoleId = (int)Resources.OwnershipType.Franchised;
             string continentName = "", brandName = "", levelName = "", workareaName = "", operationsRoleName = "";
 
             string[] dropdownArray = new string[] { };
@@ -321,7 +322,7 @@ namespace LorvaVex.Models
                 operationRoleId = workareaId;
                 workareaId = null;
             }
-            if (model.Ownership == null) model.Ownership = new OwnershipViewModel() { OwnershipID = 2 };
+            if (model.Ownership == null) model.Ownership = new OwnershipViewModel() { OwnershipID = (int)Resources.OwnershipType.Franchised };
             int locationType = model.Ownership.OwnershipID;
 
             model.ProgramList = GetProgramItems(languageId, continentId, brandId, levelId, workareaId, model.FunctionList, operationRoleId, locationType);
@@ -378,20 +379,20 @@ namespace LorvaVex.Models
                         // Months" whatever the unit. For example, timing 3 with unit 2 gives
                         // "Within first 3 weeks". A unit outside 1 to 4 leaves just "Within first
                         // ".
-                        if (x.ProgramTiming == -1) { program.TimingDescription = "As Needed"; }
-                        else if (x.ProgramTiming == 0) { program.TimingDescription = "Due Immediately"; }
+                        if (x.ProgramTiming == (int)Resources.TimingUnits.Continuous) { program.TimingDescription = "As Needed"; }
+                        else if (x.ProgramTiming == (int)Resources.TimingUnits.Immediate) { program.TimingDescription = "Due Immediately"; }
                         else
                         {
                             program.TimingDescription = "Within first ";
-                            if (x.ProgramTiming == 365) { program.TimingDescription += "12+ Months"; }
+                            if (x.ProgramTiming == (int)Resources.TimingUnits.Annually) { program.TimingDescription += "12+ Months"; }
                             else
                             {
                                 switch (x.TimingUnitID)
                                 {
-                                    case 1: program.TimingDescription += x.ProgramTiming + " days"; break;
-                                    case 2: program.TimingDescription += x.ProgramTiming + " weeks"; break;
-                                    case 3: program.TimingDescription += x.ProgramTiming + " months"; break;
-                                    case 4: program.TimingDescription += x.ProgramTiming + " years"; break;
+                                    case (int)Resources.TimingUnits.Days: program.TimingDescription += x.ProgramTiming + " days"; break;
+                                    case (int)Resources.TimingUnits.Weeks: program.TimingDescription += x.ProgramTiming + " weeks"; break;
+                                    case (int)Resources.TimingUnits.Months: program.TimingDescription += x.ProgramTiming + " months"; break;
+                                    case (int)Resources.TimingUnits.Years: program.TimingDescription += x.ProgramTiming + " years"; break;
                                 }
                             }
                         }

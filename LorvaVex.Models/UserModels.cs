@@ -65,7 +65,7 @@ namespace LorvaVex.Models
                 var newUser = new User()
                 {
                     EID = model.EID,
-                    LocationTypeID = 2,
+                    LocationTypeID = (int)Resources.OwnershipType.Franchised,
                     IsUserAdministrator = false
                 };
 

@@ -60,7 +60,7 @@ namespace LorvaVex.Models.Admin
             var list = new List<AddEditCourseViewModel>();
 
             // A MFTypeID of 0 is sent as null instead of as a real type.
-            if (model.MFTypeID == 0) { model.MFTypeID = null; };
+            if (model.MFTypeID == (int)Resources.OwnershipType.Both) { model.MFTypeID = null; };
 
             // Function list to datatable
             var functionTable = new DataTable();
@@ -113,17 +113,17 @@ namespace LorvaVex.Models.Admin
                             item.LocationTypeID = x.LocationTypeID;
 
                             // set timing value and display to null if 0 or less, or 365
-                            item.ProgramTimingDisplay = (x.ProgramTiming <= 0 || x.ProgramTiming == 365 ? null : x.ProgramTiming.ToString());
+                            item.ProgramTimingDisplay = (x.ProgramTiming <= 0 || x.ProgramTiming == (int)Resources.TimingUnits.Annually ? null : x.ProgramTiming.ToString());
 
                             switch (x.ProgramTiming)
                             {
-                                case -1:
+                                case (int)Resources.TimingUnits.Continuous:
                                     item.TimingUnit = "As Needed";
                                     break;
-                                case 0:
+                                case (int)Resources.TimingUnits.Immediate:
                                     item.TimingUnit = "Due Immediately";
                                     break;
-                                case 365:
+                                case (int)Resources.TimingUnits.Annually:
                                     item.TimingUnit = "12+ Months";
                                     break;
                                 default:
@@ -139,17 +139,17 @@ namespace LorvaVex.Models.Admin
                             item.LocationTypeID = 0;
 
                             // set timing value and display for both settings
-                            item.ProgramTimingDisplay = item.ProgramTimingDisplay + (x.ProgramTiming <= 0 || x.ProgramTiming == 365 ? null : " / " + x.ProgramTiming);
+                            item.ProgramTimingDisplay = item.ProgramTimingDisplay + (x.ProgramTiming <= 0 || x.ProgramTiming == (int)Resources.TimingUnits.Annually ? null : " / " + x.ProgramTiming);
 
                             switch (x.ProgramTiming)
                             {
-                                case -1:
+                                case (int)Resources.TimingUnits.Continuous:
                                     item.TimingUnit += " / As Needed";
                                     break;
-                                case 0:
+                                case (int)Resources.TimingUnits.Immediate:
                                     item.TimingUnit += " / Due Immediately";
                                     break;
-                                case 365:
+                                case (int)Resources.TimingUnits.Annually:
                                     item.TimingUnit += " / 12+ Months";
                                     break;
                                 default:
@@ -165,12 +165,12 @@ namespace LorvaVex.Models.Admin
                         // Each row fills only its own setting's fields, 1 for managed and 2 for
                         // franchised. A course with one row leaves the other setting's timing
                         // fields unset.
-                        if (x.LocationTypeID == 1)
+                        if (x.LocationTypeID == (int)Resources.OwnershipType.Managed)
                         {
                             item.ManagedProgramTiming = Convert.ToInt32(x.ProgramTiming);
                             item.ManagedTimingUnitID = x.TimingUnitID;
                         }
-                        else if (x.LocationTypeID == 2)
+                        else if (x.LocationTypeID == (int)Resources.OwnershipType.Franchised)
                         {
                             item.FranchisedProgramTiming = Convert.ToInt32(x.ProgramTiming);
                             item.FranchisedTimingUnitID = x.TimingUnitID;
@@ -305,8 +305,8 @@ namespace LorvaVex.Models.Admin
                         new SqlParameter("@ProgramLink_in", model.ProgramLink ?? SqlString.Null),
                         new SqlParameter("@IsProgramArchived_in", model.Archived),
                         new SqlParameter("@LanguageID_in", languageId),
-                        new SqlParameter("@DisplayForManaged_in", (model.MFTypeID == 1 || model.MFTypeID == 0 ? 1 : 0)),
-                        new SqlParameter("@DisplayForFranchised_in", (model.MFTypeID == 2 || model.MFTypeID == 0 ? 1 : 0)),
+                        new SqlParameter("@DisplayForManaged_in", (model.MFTypeID == (int)Resources.OwnershipType.Managed || model.MFTypeID == (int)Resources.OwnershipType.Both ? 1 : 0)),
+                        new SqlParameter("@DisplayForFranchised_in", (model.MFTypeID == (int)Resources.OwnershipType.Franchised || model.MFTypeID == (int)Resources.OwnershipType.Both ? 1 : 0)),
                         new SqlParameter("@ManagedProgramTiming_in", model.ManagedProgramTiming ?? SqlInt32.Null),
                         new SqlParameter("@ManagedTimingUnitID_in", model.ManagedTimingUnitID ?? SqlInt32.Null),
                         new SqlParameter("@FranchisedProgramTiming_in", model.FranchisedProgramTiming ?? SqlInt32.Null),
@@ -367,8 +367,8 @@ namespace LorvaVex.Models.Admin
                         new SqlParameter("@ProgramLink_in", model.ProgramLink ?? SqlString.Null),
                         new SqlParameter("@IsProgramArchived_in", model.Archived),
                         new SqlParameter("@LanguageID_in", languageId),
-                        new SqlParameter("@DisplayForManaged_in", (model.MFTypeID == 1 || model.MFTypeID == 0 ? 1 : 0)),
-                        new SqlParameter("@DisplayForFranchised_in", (model.MFTypeID == 2 || model.MFTypeID == 0 ? 1 : 0)),
+                        new SqlParameter("@DisplayForManaged_in", (model.MFTypeID == (int)Resources.OwnershipType.Managed || model.MFTypeID == (int)Resources.OwnershipType.Both ? 1 : 0)),
+                        new SqlParameter("@DisplayForFranchised_in", (model.MFTypeID == (int)Resources.OwnershipType.Franchised || model.MFTypeID == (int)Resources.OwnershipType.Both ? 1 : 0)),
                         new SqlParameter("@ManagedProgramTiming_in", model.ManagedProgramTiming ?? SqlInt32.Null),
                         new SqlParameter("@ManagedTimingUnitID_in", model.ManagedTimingUnitID ?? SqlInt32.Null),
                         new SqlParameter("@FranchisedProgramTiming_in", model.FranchisedProgramTiming ?? SqlInt32.Null),

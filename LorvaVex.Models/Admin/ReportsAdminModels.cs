@@ -1,4 +1,5 @@
 using LorvaVex.DataLayer;
+using LorvaVex.SharedLibrary;
 using LorvaVex.ViewModels;
 using LorvaVex.ViewModels.Admin;
 using System;
@@ -23,9 +24,9 @@ namespace LorvaVex.Models.Admin
         public Dictionary<string, int?> GetPropertyTypes()
         {
             Dictionary<string, int?> propertyDict = new Dictionary<string, int?>();
-            propertyDict.Add("Managed", 1);
-            propertyDict.Add("Franchised", 2);
-            propertyDict.Add("Both", 0);
+            propertyDict.Add("Managed", (int)Resources.OwnershipType.Managed);
+            propertyDict.Add("Franchised", (int)Resources.OwnershipType.Franchised);
+            propertyDict.Add("Both", (int)Resources.OwnershipType.Both);
 
             return propertyDict;
         }
@@ -40,7 +41,7 @@ namespace LorvaVex.Models.Admin
             List<UserLogOnViewModel> userLogOnList = new List<UserLogOnViewModel>();
 
             // convert to null for sp.
-            if (logOnModel.MFTypeID == 0)
+            if (logOnModel.MFTypeID == (int)Resources.OwnershipType.Both)
                 logOnModel.MFTypeID = null;
 
             using (RenmevikLPTEntities li = new RenmevikLPTEntities())
@@ -79,7 +80,7 @@ namespace LorvaVex.Models.Admin
             List<UsageViewModel> usageList = new List<UsageViewModel>();
 
             // convert to null for sp.
-            if (model.MFTypeID == 0)
+            if (model.MFTypeID == (int)Resources.OwnershipType.Both)
                 model.MFTypeID = null;
 
             using (RenmevikLPTEntities li = new RenmevikLPTEntities())
@@ -118,7 +119,7 @@ namespace LorvaVex.Models.Admin
             // Property type 0 ("Both" in GetPropertyTypes) is turned into null so the procedure
             // gets no location filter. This changes the caller's model, and a caller reading
             // MFTypeID afterwards will see null, not 0.
-            if (model.MFTypeID == 0) { model.MFTypeID = null; }
+            if (model.MFTypeID == (int)Resources.OwnershipType.Both) { model.MFTypeID = null; }
 
             // Each filter list becomes a one-column DataTable passed as the table type
             // dbo.IntList. The column is added without a type and filled from ints, and the
@@ -221,7 +222,7 @@ namespace LorvaVex.Models.Admin
         {
             List<CourseListViewModel> result = new List<CourseListViewModel>();
 
-            if (model.MFTypeID == 0) { model.MFTypeID = null; }
+            if (model.MFTypeID == (int)Resources.OwnershipType.Both) { model.MFTypeID = null; }
 
             DataTable userTable = new DataTable();
             userTable.Columns.Add("ID");
@@ -314,7 +315,7 @@ namespace LorvaVex.Models.Admin
         {
             List<AssociationsViewModel> result = new List<AssociationsViewModel>();
 
-            if (model.MFTypeID == 0) { model.MFTypeID = null; }
+            if (model.MFTypeID == (int)Resources.OwnershipType.Both) { model.MFTypeID = null; }
 
             DataTable continentTable = new DataTable();
             continentTable.Columns.Add("ID");

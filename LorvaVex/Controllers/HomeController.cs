@@ -13,7 +13,7 @@ namespace LorvaVex.Controllers
 {
     public class HomeController : Controller
     {
-		private int _languageId => (Session["LanguageId"] == null ? 1 : (int)Session["LanguageId"]);
+		private int _languageId => (Session["LanguageId"] == null ? (int)Resources.Languages.English : (int)Session["LanguageId"]);
 		bool _initUser { get; set; }
 
         public ActionResult Index()
@@ -78,7 +78,7 @@ namespace LorvaVex.Controllers
             // setup Session Vars
             try
             {
-                int languageId = 1; // 1=US
+                int languageId = (int)Resources.Languages.English;
                 if (Session["LanguageId"] == null) {
                     Session["LanguageId"] = languageId;
                 }
@@ -164,7 +164,7 @@ namespace LorvaVex.Controllers
             try
             {
                 // Setup user for new session - first time thru
-                UserViewModel user = new UserViewModel { EID = userEID, ManagedFranchised = 2 , IsAdmin = false};
+                UserViewModel user = new UserViewModel { EID = userEID, ManagedFranchised = (int)Resources.OwnershipType.Franchised, IsAdmin = false};
                 if (new UserModels().InsertUser(user) == 0)
                 {
                     // not a new user get user info and save in session
@@ -190,7 +190,7 @@ namespace LorvaVex.Controllers
         [HttpPost]
         public void UpdateOwnership(int ownership) 
         {
-            Session["ManagedFranchised"] = ownership;  // 2 = F, 3 = M
+            Session["ManagedFranchised"] = ownership;  // Resources.OwnershipType: 1 = Managed, 2 = Franchised
         }
 
 		public ActionResult Help()

@@ -10,14 +10,14 @@ namespace LorvaVex.Controllers
 {
     public class LearningPlanController : Controller
     {
-		private int _languageId => (Session["LanguageId"] == null ? 1 : (int)Session["LanguageId"]);
+		private int _languageId => (Session["LanguageId"] == null ? (int)Resources.Languages.English : (int)Session["LanguageId"]);
 
 		public ActionResult FilterPlan()
         {
             LearningPlanViewModel LPModel = new LearningPlanViewModel();
             try
             {
-                int ownership = (Session["ManagedFranchised"] == null ? 2 : (int)Session["ManagedFranchised"]);
+                int ownership = (Session["ManagedFranchised"] == null ? (int)Resources.OwnershipType.Franchised : (int)Session["ManagedFranchised"]);
                 LearningPlanModels selections = new LearningPlanModels
                 {
                     UserSelections = (UserSelectionsViewModel)Session["UserSelections"]
@@ -124,7 +124,7 @@ namespace LorvaVex.Controllers
 
             if (!ModelState.IsValid)
             {
-				int ownershipId = (returnUserSelections.Ownership != null) && (returnUserSelections.Ownership.OwnershipID > 0) ? returnUserSelections.Ownership.OwnershipID : 1;
+				int ownershipId = (returnUserSelections.Ownership != null) && (returnUserSelections.Ownership.OwnershipID > 0) ? returnUserSelections.Ownership.OwnershipID : (int)Resources.OwnershipType.Managed;
 				LearningPlanModels LPModel = new LearningPlanModels();
 
                 LearningPlanViewModel viewModel = LPModel.GetUnfilteredDropdowns(_languageId, ownershipId);

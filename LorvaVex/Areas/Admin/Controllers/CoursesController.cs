@@ -16,7 +16,7 @@ namespace LorvaVex.Areas.Admin.Controllers
         {
             get
             {
-                if (Session["LanguageId"] == null) { return 1; }
+                if (Session["LanguageId"] == null) { return (int)Languages.English; }
                 else { return (int)Session["LanguageId"]; }
             }
         }

@@ -22,7 +22,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             {
                 if (Session["LanguageId"] == null)
                 {
-                    return 1;
+                    return (int)Resources.Languages.English;
                 }
                 return (int)Session["LanguageId"];
             }

@@ -22,7 +22,7 @@ namespace LorvaVex.Areas.Admin.Controllers
 
         private int _languageId
         {
-            get { return (Session["LanguageId"] == null) ? 1 : (int)Session["LanguageId"]; }
+            get { return (Session["LanguageId"] == null) ? (int)Languages.English : (int)Session["LanguageId"]; }
         }
         #endregion
 

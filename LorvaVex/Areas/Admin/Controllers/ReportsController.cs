@@ -22,7 +22,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             {
                 //Default to English
                 if (Session["LanguageId"] == null)
-                    return 1;
+                    return (int)Resources.Languages.English;
 
                 // The session value must be stored as a boxed int, since this is a direct cast. A
                 // missing value falls back to language 1.
