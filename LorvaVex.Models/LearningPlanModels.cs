@@ -202,10 +202,10 @@ namespace LorvaVex.Models
         public UserSelectionsViewModel SaveLearningPlanSelections(int languageId, UserSelectionsViewModel formModel)
         {
             UserSelectionsViewModel model = new UserSelectionsViewModel();
-            // operationsRoleId starts at 2, so the ownership id stays 2 when none was chosen, but
+            // ownershipId starts at 2, so the ownership id stays 2 when none was chosen, but
             // model.Ownership stays null in that case.
-            int continentId = 0, brandId = 0, levelId = 0, workareaId = 0, operationsRoleId = (int)Resources.OwnershipType.Franchised;
-            string continentName = "", brandName = "", levelName = "", workareaName = "", operationsRoleName = "";
+            int continentId = 0, brandId = 0, levelId = 0, workareaId = 0, ownershipId = (int)Resources.OwnershipType.Franchised;
+            string continentName = "", brandName = "", levelName = "", workareaName = "", ownershipName = "";
 
             string[] dropdownArray = new string[] { };
             if (formModel.Ownership != null && formModel.Ownership.OwnershipType != "")
@@ -213,12 +213,12 @@ namespace LorvaVex.Models
                 dropdownArray = formModel.Ownership.OwnershipType.Split('|');
                 if (dropdownArray.Length > 1)
                 {
-                    operationsRoleId = Convert.ToInt32(dropdownArray[0]);
-                    operationsRoleName = dropdownArray[1];
+                    ownershipId = Convert.ToInt32(dropdownArray[0]);
+                    ownershipName = dropdownArray[1];
                     model.Ownership = new OwnershipViewModel()
                     {
-                        OwnershipID = operationsRoleId,
-                        OwnershipType = operationsRoleName
+                        OwnershipID = ownershipId,
+                        OwnershipType = ownershipName
                     };
                 }
             }
@@ -313,19 +313,19 @@ namespace LorvaVex.Models
             int brandId = model.Brand.BrandID;
             int levelId = model.Level.LevelID;
             int? workareaId = model.Workarea.WorkareaID;
-            int? operationRoleId = null;
+            int? managementRoleId = null;
             // A workarea whose type contains "management" (any case) is sent as the management
             // role id, and the workarea id goes as NULL, so GetPrograms never receives both. A
             // null WorkareaType throws here.
             if (model.Workarea.WorkareaType.ToLower().Contains("management"))
             {
-                operationRoleId = workareaId;
+                managementRoleId = workareaId;
                 workareaId = null;
             }
             if (model.Ownership == null) model.Ownership = new OwnershipViewModel() { OwnershipID = (int)Resources.OwnershipType.Franchised };
             int locationType = model.Ownership.OwnershipID;
 
-            model.ProgramList = GetProgramItems(languageId, continentId, brandId, levelId, workareaId, model.FunctionList, operationRoleId, locationType);
+            model.ProgramList = GetProgramItems(languageId, continentId, brandId, levelId, workareaId, model.FunctionList, managementRoleId, locationType);
             return model;
         }
 

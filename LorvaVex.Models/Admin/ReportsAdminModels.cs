@@ -44,9 +44,9 @@ namespace LorvaVex.Models.Admin
             if (logOnModel.MFTypeID == (int)Resources.OwnershipType.Both)
                 logOnModel.MFTypeID = null;
 
-            using (RenmevikLPTEntities li = new RenmevikLPTEntities())
+            using (RenmevikLPTEntities db = new RenmevikLPTEntities())
             {
-                ObjectResult<GetUserLogonCounts_Result> rawUserLogOnList = li.GetUserLogonCounts(logOnModel.MFTypeID, logOnModel.StartDate, logOnModel.EndDate);
+                ObjectResult<GetUserLogonCounts_Result> rawUserLogOnList = db.GetUserLogonCounts(logOnModel.MFTypeID, logOnModel.StartDate, logOnModel.EndDate);
 
                 if (rawUserLogOnList != null)
                 {
@@ -83,9 +83,9 @@ namespace LorvaVex.Models.Admin
             if (model.MFTypeID == (int)Resources.OwnershipType.Both)
                 model.MFTypeID = null;
 
-            using (RenmevikLPTEntities li = new RenmevikLPTEntities())
+            using (RenmevikLPTEntities db = new RenmevikLPTEntities())
             {
-                ObjectResult<GetCategoryUsageCounts_Result> rawCategoryUsageList = li.GetCategoryUsageCounts(languageID, model.MFTypeID, model.CategoryType, model.StartDate, model.EndDate);
+                ObjectResult<GetCategoryUsageCounts_Result> rawCategoryUsageList = db.GetCategoryUsageCounts(languageID, model.MFTypeID, model.CategoryType, model.StartDate, model.EndDate);
 
                 if (rawCategoryUsageList != null)
                 {

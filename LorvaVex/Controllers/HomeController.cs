@@ -203,7 +203,7 @@ namespace LorvaVex.Controllers
 			}
 			catch (Exception ex)
 			{
-				DiagLog.Write("HomeController.EditHelpPage: " + ex.Message);
+				DiagLog.Write("HomeController.Help: " + ex.Message);
 				ModelState.AddModelError("error", "There was a problem loading the Help page");
 			}
 

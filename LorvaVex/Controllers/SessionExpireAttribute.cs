@@ -9,9 +9,9 @@ namespace LorvaVex.Controllers
   {
       public override void OnActionExecuting(ActionExecutingContext filterContext)
       {
-          var request = filterContext.ActionDescriptor.ControllerDescriptor;
-          bool isAdmin = request.ControllerType.Namespace.Contains(".Admin");
-          if (request.ControllerName != "Home" | isAdmin)
+          var controller = filterContext.ActionDescriptor.ControllerDescriptor;
+          bool isAdmin = controller.ControllerType.Namespace.Contains(".Admin");
+          if (controller.ControllerName != "Home" | isAdmin)
           {
               HttpSessionState session = HttpContext.Current.Session;
               bool redirect = false;

@@ -144,7 +144,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                DiagLog.Write("GeneralController.GetAdmins: " + ex.Message);
+                DiagLog.Write("GeneralController.GetUsers: " + ex.Message);
                 return Json(new
                 {
                     result = true,
@@ -244,7 +244,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                DiagLog.Write("ExportController.TestEmail: " + ex.Message);
+                DiagLog.Write("GeneralController.SendTestEmail: " + ex.Message);
 
                 return Json(new
                 {

@@ -360,7 +360,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                DiagLog.Write("JobAreasController.GetFunctions: " + ex.Message);
+                DiagLog.Write("JobAreasController.ManageFunctions: " + ex.Message);
                 ModelState.AddModelError("error", TextAndLabels.AdminGeneralErrorLoadData);
             }
 

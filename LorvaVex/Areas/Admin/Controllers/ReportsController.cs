@@ -166,7 +166,7 @@ namespace LorvaVex.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                DiagLog.Write("ReportsController.GetUsageReportData: " + ex.Message);
+                DiagLog.Write("ReportsController.GetUsageReport: " + ex.Message);
             }
 
             //Return the error, if applicable
@@ -304,11 +304,11 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // "12|Hotel Management" adds 12 to WorkAreaManagementSel, and "7|Front Office"
                     // adds 7 to WorkAreaSel. The label test is case-insensitive and matches
                     // "management" anywhere in the text.
-                    string[] thingOfInterest = item.ToString().Split('|');
-                    if (thingOfInterest[1].ToLower().Contains("management"))
-                        WorkAreaManagementSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                    string[] workareaParts = item.ToString().Split('|');
+                    if (workareaParts[1].ToLower().Contains("management"))
+                        WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
-                        WorkAreaSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                        WorkAreaSel.Add(Convert.ToInt32(workareaParts[0]));
                 }
             }
 
@@ -469,11 +469,11 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // Each item is posted as "id|label". A label containing "management" in any
                     // case sends the id to the management list; every other id goes to
                     // WorkAreaSel.
-                    string[] thingOfInterest = item.ToString().Split('|');
-                    if (thingOfInterest[1].ToLower().Contains("management"))
-                        WorkAreaManagementSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                    string[] workareaParts = item.ToString().Split('|');
+                    if (workareaParts[1].ToLower().Contains("management"))
+                        WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
-                        WorkAreaSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                        WorkAreaSel.Add(Convert.ToInt32(workareaParts[0]));
                 }
             }
 
@@ -620,11 +620,11 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // Each item is posted as "id|label". A label containing "management" in any
                     // case sends the id to the management list; every other id goes to
                     // WorkAreaSel.
-                    string[] thingOfInterest = item.ToString().Split('|');
-                    if (thingOfInterest[1].ToLower().Contains("management"))
-                        WorkAreaManagementSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                    string[] workareaParts = item.ToString().Split('|');
+                    if (workareaParts[1].ToLower().Contains("management"))
+                        WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
-                        WorkAreaSel.Add(Convert.ToInt32(thingOfInterest[0]));
+                        WorkAreaSel.Add(Convert.ToInt32(workareaParts[0]));
                 }
             }
 
