@@ -61,7 +61,7 @@ namespace LorvaVex.Models
                 {
                     model = new HelpViewModel()
                     {
-                        HelpTextID = (int)item.PageContentID,
+                        HelpTextID = item.PageContentID,
                         HelpText = item.PageContent
                     };
                 }

@@ -132,7 +132,7 @@ namespace LorvaVex.Models
                         managementRoleID = workareaId;
                     }
 
-                    logID = Convert.ToInt32(db.Database.SqlQuery<int>("EXEC InsertUserLog @UserID_in, @LocationTypeID_in, @ContinentID_in, @BrandID_in, @EmployeeLevelID_in, @WorkareaID_in, @ManagementRoleID_in, @RoleFunctionIDs_in, @ProgramIDs_in"
+                    logID = db.Database.SqlQuery<int>("EXEC InsertUserLog @UserID_in, @LocationTypeID_in, @ContinentID_in, @BrandID_in, @EmployeeLevelID_in, @WorkareaID_in, @ManagementRoleID_in, @RoleFunctionIDs_in, @ProgramIDs_in"
                    , new SqlParameter("@UserID_in", user.UserID)
                    , new SqlParameter("@LocationTypeID_in", model.Ownership.OwnershipID)
                    , new SqlParameter("@ContinentID_in", model.Continent.ContinentID)
@@ -142,7 +142,7 @@ namespace LorvaVex.Models
                    , new SqlParameter("@ManagementRoleID_in", managementRoleID.HasValue ? managementRoleID.Value : SqlInt32.Null)
                    , _roleFunctionIDs_in
                    , _programIDs_in
-                ).FirstOrDefault());
+                ).FirstOrDefault();
                 }
                 catch (Exception ex)
                 {

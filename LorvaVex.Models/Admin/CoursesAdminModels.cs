@@ -167,12 +167,12 @@ namespace LorvaVex.Models.Admin
                         // fields unset.
                         if (x.LocationTypeID == (int)Resources.OwnershipType.Managed)
                         {
-                            item.ManagedProgramTiming = Convert.ToInt32(x.ProgramTiming);
+                            item.ManagedProgramTiming = x.ProgramTiming;
                             item.ManagedTimingUnitID = x.TimingUnitID;
                         }
                         else if (x.LocationTypeID == (int)Resources.OwnershipType.Franchised)
                         {
-                            item.FranchisedProgramTiming = Convert.ToInt32(x.ProgramTiming);
+                            item.FranchisedProgramTiming = x.ProgramTiming;
                             item.FranchisedTimingUnitID = x.TimingUnitID;
                         }
 
@@ -315,7 +315,7 @@ namespace LorvaVex.Models.Admin
 
                     // The query is lazy and runs only when enumerated. It must run before the
                     // output parameter is read, or cmProgramID.Value is still unset.
-                    var result = results.FirstOrDefault();
+                    results.FirstOrDefault();
 
                     // If the procedure leaves the output parameter as DBNull, Convert.ToInt32
                     // throws, the exception is caught, and 0 is returned.
@@ -376,7 +376,7 @@ namespace LorvaVex.Models.Admin
                     );
 
                     // FirstOrDefault gives 0 when the procedure returns no rows.
-                    output = Convert.ToInt32(results.FirstOrDefault());
+                    output = results.FirstOrDefault();
                 }
                 catch (Exception ex)
                 {
@@ -434,8 +434,8 @@ namespace LorvaVex.Models.Admin
 
                 try
                 {
-                    output = Convert.ToInt32(context.Database.SqlQuery<int>("EXEC DeleteProgram @ProgramID_in",
-                        new SqlParameter("@ProgramID_in", programId)).FirstOrDefault());
+                    output = context.Database.SqlQuery<int>("EXEC DeleteProgram @ProgramID_in",
+                        new SqlParameter("@ProgramID_in", programId)).FirstOrDefault();
                 }
                 catch (Exception ex)
                 {
@@ -563,7 +563,7 @@ namespace LorvaVex.Models.Admin
 
                     // Enumerating the query runs the procedure, which must happen before
                     // success.Value is read.
-                    var result = results.FirstOrDefault();
+                    results.FirstOrDefault();
 
                     output = Convert.ToInt32(success.Value);
                 }

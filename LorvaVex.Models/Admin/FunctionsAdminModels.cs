@@ -127,8 +127,8 @@ namespace LorvaVex.Models.Admin
 
                     // The procedure is expected to return a single integer. FirstOrDefault turns
                     // an empty result into 0, which matches the failure value.
-                    result = Convert.ToInt32(_db.Database.SqlQuery<int>("EXEC InsertRoleFunction @RoleFunction_in, @LanguageID_in, @ContinentIDs_in, @BrandIDs_in, @EmployeeLevelIDs_in", 
-                        new SqlParameter("@RoleFunction_in", model.FunctionName), new SqlParameter("@LanguageID_in", languageId), continentParam, brandParam, levelParam).FirstOrDefault());
+                    result = _db.Database.SqlQuery<int>("EXEC InsertRoleFunction @RoleFunction_in, @LanguageID_in, @ContinentIDs_in, @BrandIDs_in, @EmployeeLevelIDs_in", 
+                        new SqlParameter("@RoleFunction_in", model.FunctionName), new SqlParameter("@LanguageID_in", languageId), continentParam, brandParam, levelParam).FirstOrDefault();
                 }
                 catch(Exception ex)
                 {
@@ -176,8 +176,8 @@ namespace LorvaVex.Models.Admin
 
                     // The same three table parameters as in InsertFunction are built above. Their
                     // column name and type name must match dbo.IntList.
-                    result = Convert.ToInt32(_db.Database.SqlQuery<int>("EXEC UpdateRoleFunction @RoleFunctionID_in, @RoleFunction_in, @LanguageID_in, @ContinentIDs_in, @BrandIDs_in, @EmployeeLevelIDs_in", new SqlParameter("@RoleFunctionID_in", model.FunctionID),
-                        new SqlParameter("@RoleFunction_in", model.FunctionName), new SqlParameter("@LanguageID_in", languageId), continentParam, brandParam, levelParam).FirstOrDefault());
+                    result = _db.Database.SqlQuery<int>("EXEC UpdateRoleFunction @RoleFunctionID_in, @RoleFunction_in, @LanguageID_in, @ContinentIDs_in, @BrandIDs_in, @EmployeeLevelIDs_in", new SqlParameter("@RoleFunctionID_in", model.FunctionID),
+                        new SqlParameter("@RoleFunction_in", model.FunctionName), new SqlParameter("@LanguageID_in", languageId), continentParam, brandParam, levelParam).FirstOrDefault();
                 }
                 catch (Exception ex)
                 {

@@ -54,7 +54,7 @@ namespace LorvaVex.Models.Admin
                     // null log date stays null.
                     userLogOnList = rawUserLogOnList.Select(x => new UserLogOnViewModel()
                     {
-                        UserDate = x.UserLogDate != null ? (DateTime?)x.UserLogDate.Value : null,
+                        UserDate = x.UserLogDate,
                         UniqueCount = x.NumberOfUsers ?? 0,
                         TotalCount = x.TotalLogins ?? 0
                     }).ToList();

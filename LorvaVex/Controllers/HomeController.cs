@@ -23,7 +23,7 @@ namespace LorvaVex.Controllers
             Session["UserSelections"] = null;
 
             // pick background image
-            int i = Convert.ToInt32((DateTime.Now.Second) / 10) + 1;
+            int i = DateTime.Now.Second / 10 + 1;
             string strDir = Request.Url.GetLeftPart(UriPartial.Authority) + Url.Content("~");
             ViewBag.backgroundImage = strDir + "/images/homepage-" + i + ".jpg";
 

@@ -37,8 +37,7 @@ namespace LorvaVex.Controllers
             List<WorkareaViewModel> workareaList = new List<WorkareaViewModel>();
             try
             {
-                UserSelectionsViewModel userSelections;
-                new LearningPlanModels().UserSelections = userSelections = (UserSelectionsViewModel)Session["UserSelections"];
+                new LearningPlanModels().UserSelections = (UserSelectionsViewModel)Session["UserSelections"];
                 workareaList = new LearningPlanModels().GetWorkareas(_languageId, levelId, false);
             }
             catch (Exception ex)
@@ -53,8 +52,7 @@ namespace LorvaVex.Controllers
             List<FunctionViewModel> functionList = new List<FunctionViewModel>();
             try
             {
-                UserSelectionsViewModel userSelections;
-                new LearningPlanModels().UserSelections = userSelections = (UserSelectionsViewModel)Session["UserSelections"];
+                new LearningPlanModels().UserSelections = (UserSelectionsViewModel)Session["UserSelections"];
                 functionList = new LearningPlanModels().GetFunctions(_languageId, continentId, brandId, levelId, false);
             }
             catch (Exception ex)
@@ -78,38 +76,38 @@ namespace LorvaVex.Controllers
             {
                 Ownership = new OwnershipViewModel()
                 {
-                    OwnershipType = form["ownershipHidden"] == null ? String.Empty : form["ownershipHidden"].ToString(),
+                    OwnershipType = form["ownershipHidden"] == null ? String.Empty : form["ownershipHidden"],
                 },
 
-                FullName = form["nameHidden"] == null ? String.Empty : form["nameHidden"].ToString(),
+                FullName = form["nameHidden"] == null ? String.Empty : form["nameHidden"],
 
                 Continent = new ContinentViewModel()
                 {
-                    ContinentName = form["continentHidden"] == null ? String.Empty : form["continentHidden"].ToString(),
+                    ContinentName = form["continentHidden"] == null ? String.Empty : form["continentHidden"],
                 },
 
                 Brand = new BrandViewModel()
                 {
-                    BrandName = form["brandHidden"] == null ? String.Empty : form["brandHidden"].ToString(),
+                    BrandName = form["brandHidden"] == null ? String.Empty : form["brandHidden"],
                 },
 
                 Level = new LevelViewModel()
                 {
-                    LevelName = form["levelHidden"] == null ? String.Empty : form["levelHidden"].ToString(),
+                    LevelName = form["levelHidden"] == null ? String.Empty : form["levelHidden"],
                 },
 
                 IsHGC = form["HGC"] == null ? false : true,
 
                 Workarea = new WorkareaViewModel()
                 {
-                    WorkareaName = form["workareaHidden"] == null ? String.Empty : form["workareaHidden"].ToString(),
+                    WorkareaName = form["workareaHidden"] == null ? String.Empty : form["workareaHidden"],
                 },
 
                 FunctionList = new List<FunctionViewModel>()
                 {
                     new FunctionViewModel()
                     {
-                        FunctionName = form["functionHidden"] == null ? String.Empty : form["functionHidden"].ToString(),
+                        FunctionName = form["functionHidden"] == null ? String.Empty : form["functionHidden"],
                     }
                 },
             };

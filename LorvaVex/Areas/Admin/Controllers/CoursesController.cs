@@ -254,7 +254,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                         {
                             foreach (var workareaset in workareaSetCombos)
                             {
-                                string[] splitworkareaset = workareaset.ToString().Split('|');
+                                string[] splitworkareaset = workareaset.Split('|');
 
                                 //verify that that the levelid defined for workareaset is listed as an actual level
                                 if (!WorkareaIDs.Contains(Convert.ToInt32(splitworkareaset[0])))

@@ -304,7 +304,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // "12|Hotel Management" adds 12 to WorkAreaManagementSel, and "7|Front Office"
                     // adds 7 to WorkAreaSel. The label test is case-insensitive and matches
                     // "management" anywhere in the text.
-                    string[] workareaParts = item.ToString().Split('|');
+                    string[] workareaParts = item.Split('|');
                     if (workareaParts[1].ToLower().Contains("management"))
                         WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
@@ -469,7 +469,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // Each item is posted as "id|label". A label containing "management" in any
                     // case sends the id to the management list; every other id goes to
                     // WorkAreaSel.
-                    string[] workareaParts = item.ToString().Split('|');
+                    string[] workareaParts = item.Split('|');
                     if (workareaParts[1].ToLower().Contains("management"))
                         WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
@@ -620,7 +620,7 @@ namespace LorvaVex.Areas.Admin.Controllers
                     // Each item is posted as "id|label". A label containing "management" in any
                     // case sends the id to the management list; every other id goes to
                     // WorkAreaSel.
-                    string[] workareaParts = item.ToString().Split('|');
+                    string[] workareaParts = item.Split('|');
                     if (workareaParts[1].ToLower().Contains("management"))
                         WorkAreaManagementSel.Add(Convert.ToInt32(workareaParts[0]));
                     else
