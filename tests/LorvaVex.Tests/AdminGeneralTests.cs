@@ -12,7 +12,7 @@ using Xunit;
 
 namespace LorvaVex.Tests
 {
-    /// <summary>Admin start page and General: help text, admin users, test e-mail (jobs 6 and 7).</summary>
+    /// <summary>Admin start page and General: help text, admin users, test e-mail.</summary>
     public class AdminGeneralTests
     {
         static string Unique() { return Guid.NewGuid().ToString("N").Substring(0, 8); }

@@ -12,7 +12,7 @@ using Xunit;
 namespace LorvaVex.Tests
 {
     /// <summary>
-    /// The five admin reports (job 10) over HTTP, after two plans logged today (as BuildPlan logs
+    /// The five admin reports over HTTP, after two plans logged today (as BuildPlan logs
     /// them) for a new user with a new continent, brand, work area and course.
     /// </summary>
     public class ReportsTests : IClassFixture<ReportsTests.Plans>

@@ -11,7 +11,7 @@ using Xunit;
 namespace LorvaVex.Tests
 {
     /// <summary>
-    /// The user's pages (jobs 1-5) over HTTP: home, help, log out, building a plan, the session filter
+    /// The user's pages over HTTP: home, help, log out, building a plan, the session filter
     /// and maintenance mode (a second site started with Maintenance=true).
     /// </summary>
     public class UserPagesTests
